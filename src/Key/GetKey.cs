@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Net.Http;
 using System.Security.Cryptography;
@@ -21,8 +22,10 @@ namespace TFT.Key
         /// </summary>
         public static string DATA_KEY_PATH = "key.txt";
         public static string KEY_ENCRYPT = "YOUR_ENCRYPTION_KEY";
+        // Time service
+        public static string WORLD_TIME_URL = ConfigurationManager.AppSettings["WORLD_TIME_URL"] ?? "http://worldtimeapi.org/api/timezone/Etc/UTC";
         // MEGAURL LINK
-        public static string MEGAURL = "https://megaurl.in/api?api=";
+        public static string MEGAURL = ConfigurationManager.AppSettings["MEGAURL"] ?? "https://megaurl.in/api?api=";
         public static string API_MEGAURL_IN  = "YOUR_MEGAURL_API_KEY";
         // Link lay key chinh
         public static string GITHUB_KEY_URL = "https://bribeza.github.io/KeyPage"; 
@@ -34,7 +37,7 @@ namespace TFT.Key
         public async Task<string> GetTime()
         {
             HttpClient client = new HttpClient();
-            string worldTimeUrl = "http://worldtimeapi.org/api/timezone/Etc/UTC";
+            string worldTimeUrl = WORLD_TIME_URL;
             int maxRetries = 50;
             int delayMilliseconds = 200; // Thời gian chờ giữa các lần thử
 

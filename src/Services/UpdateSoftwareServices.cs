@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -22,12 +23,15 @@ namespace TFT.Services
         // Link Download
         public static string Github_Link_Download_newVersion = "";
 
+        // Latest release
+        public static string GITHUB_REPO = ConfigurationManager.AppSettings["GITHUB_REPO"] ?? "https://api.github.com/repos/BribeZa/TFT-Auto-Buy/releases/latest";
+
         public override async Task<bool> CheckSoftware()
         {
             HttpClient client = new HttpClient();
             // The GitHub API rejects requests that carry no User-Agent header.
             client.DefaultRequestHeaders.UserAgent.ParseAdd("request");
-            string github_repo = "https://api.github.com/repos/BribeZa/TFT-Auto-Buy/releases/latest";
+            string github_repo = GITHUB_REPO;
             // Up to 50 attempts 200 ms apart, so about 10 seconds of waiting plus request time
             // before returning false.
             int maxRetries = 50;
