@@ -39,11 +39,6 @@ namespace TFT
             int key = await getKey.CheckKey();
             loading.Close();
 
-            if (newVersion && MessageBox.Show(messagesLanguage["newVersion"], messagesLanguage["Update"],
-                    MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
-            {
-                updateSoftware.Update();
-            }
             // 2: CheckKey has told the user already, and the window stays locked.
             if (key == 1)
             {
@@ -52,6 +47,12 @@ namespace TFT
             else if (key == 0)
             {
                 lblStatus.Text = messagesLanguage["keyRequired"];
+            }
+
+            if (newVersion && MessageBox.Show(messagesLanguage["newVersion"], messagesLanguage["Update"],
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
+            {
+                updateSoftware.Update();
             }
         }
 
