@@ -67,7 +67,7 @@ namespace TFT.Services
 
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                     // Only thrown exceptions reach here. A non-success status skips straight to
