@@ -31,7 +31,6 @@ namespace TFT.Services
             HttpClient client = new HttpClient();
             // The GitHub API rejects requests that carry no User-Agent header.
             client.DefaultRequestHeaders.UserAgent.ParseAdd("request");
-            string github_repo = GITHUB_REPO;
             // Up to 50 attempts 200 ms apart, so about 10 seconds of waiting plus request time
             // before returning false.
             int maxRetries = 50;
@@ -42,7 +41,7 @@ namespace TFT.Services
             {
                 try
                 {
-                    HttpResponseMessage response = await client.GetAsync(github_repo);
+                    HttpResponseMessage response = await client.GetAsync(GITHUB_REPO);
 
                     // Kiểm tra nếu request thành công
                     if (response.IsSuccessStatusCode)
