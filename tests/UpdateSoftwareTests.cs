@@ -23,5 +23,21 @@ namespace TFT.Tests
                 UpdateSoftwareServices.TAG_BASE = tag;
             }
         }
+
+        [Fact]
+        public async Task OfflineCheckSoftwareWarnsOnlyOnce()
+        {
+            string repo = UpdateSoftwareServices.GITHUB_REPO;
+            UpdateSoftwareServices.GITHUB_REPO = "http://127.0.0.1:" + FreePort() + "/repos/owner/TFT/releases/latest";
+            try
+            {
+                Assert.False(await new UpdateSoftwareServices().CheckSoftware());
+                Assert.Equal(new[] { "Can't connect to Network" }, Shown);
+            }
+            finally
+            {
+                UpdateSoftwareServices.GITHUB_REPO = repo;
+            }
+        }
     }
 }

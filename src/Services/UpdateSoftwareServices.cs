@@ -69,9 +69,12 @@ namespace TFT.Services
                 catch (Exception)
                 {
 
-                    // Only thrown exceptions reach here. A non-success status skips straight to
-                    // the delay and the next attempt.
-                    MessageBox.Show("Can't connect to Network");
+                    // Only thrown exceptions reach here, and the user is told once, when the last
+                    // attempt throws. A non-success status skips to the delay and the next attempt.
+                    if (attempt == maxRetries)
+                    {
+                        MessageBox.Show("Can't connect to Network");
+                    }
                 }
 
                 // Chờ trước khi thử lại
